@@ -8,7 +8,7 @@ namespace Agente.Helper
     internal class Program
     {
         private const string CaminhoParcialArquivoConfiguracaoAgente = @"Varejo\NFCeAgente\NFCePACK.AGENTE.CONFIG";
-        private const string ChaveDateUltimaSincronizacao = "Venda_DataUltimaSincronizacao";
+        private const string ChaveDataUltimaSincronizacao = "Venda_DataUltimaSincronizacao";
 
         private static void Main()
         {
@@ -18,7 +18,7 @@ namespace Agente.Helper
             System.Configuration.Configuration arquivoConfiguracao = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = caminhoArquivoConfiguracaoAgente }, ConfigurationUserLevel.None);
 
             Console.WriteLine("Removendo chave com data da última sincronização...");
-            arquivoConfiguracao.AppSettings.Settings.Remove(ChaveDateUltimaSincronizacao);
+            arquivoConfiguracao.AppSettings.Settings.Remove(ChaveDataUltimaSincronizacao);
             arquivoConfiguracao.Save(ConfigurationSaveMode.Modified);
 
             Console.WriteLine("Processo concluído com sucesso!");
