@@ -56,13 +56,13 @@ namespace Agente.Helper
         {
             using ( RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, visaoRegistro) )
             {
-                using ( RegistryKey regK = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Myrp Varejo") )
+                using ( RegistryKey chaveVarejo = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\Myrp Varejo") )
                 {
-                    if ( regK == null )
+                    if ( chaveVarejo == null )
                     {
                         return null;
                     }
-                    return ((string) regK.GetValue("InstallLocation")).Replace("\"", "");
+                    return ((string) chaveVarejo.GetValue("InstallLocation")).Replace("\"", "");
                 }
             }
         }
